@@ -74,16 +74,13 @@ public class AddExceptedUsersDialog : ComponentBase
                 stack.AddAttribute(31, "Accept", ".txt, .xlsx, .csv, .rtf, .docx");
                 stack.AddAttribute(32, "FilesChanged", EventCallback.Factory.Create<IBrowserFile>(this, UploadFile));
                 stack.AddAttribute(33, "MaximumFileCount", 1);
-                // The button renders as a label pointing at the hidden file input by context.Id,
-                // so clicking it opens the file picker.
-                stack.AddAttribute(34, "ButtonTemplate", (RenderFragment<FileUploadButtonTemplateContext<IBrowserFile>>)(context => button =>
+                // The button is the upload's activator, so clicking it opens the file picker.
+                stack.AddAttribute(34, "ActivatorContent", (RenderFragment)(button =>
                 {
                     button.OpenComponent<MudButton>(35);
-                    button.AddAttribute(36, "HtmlTag", "label");
                     button.AddAttribute(37, "Variant", Variant.Filled);
                     button.AddAttribute(38, "Color", Color.Primary);
                     button.AddAttribute(39, "StartIcon", UploadIcon);
-                    button.AddAttribute(40, "for", context.Id);
                     button.AddAttribute(41, "ChildContent", (RenderFragment)(label =>
                         label.AddContent(42, localizer["Upload"].Value)));
                     button.CloseComponent();

@@ -46,14 +46,14 @@ public class BalanceView : ComponentBase
             __builder2.AddAttribute(8, "Content", (_refreshing || _balance == "-") ? "-" : (Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<TgAdNetwork.Components.BalanceView>(this)._balanceDollars));
             __builder2.AddAttribute(9, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder3) =>
             {
-                __builder3.OpenComponent<MudBlazor.MudChip>(10);
+                __builder3.OpenComponent<MudBlazor.MudChip<string>>(10);
                 __builder3.AddAttribute(11, "title", ((Microsoft.Extensions.Localization.IStringLocalizer)localizer)["Wallet"]);
                 __builder3.AddAttribute(12, "Color", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<MudBlazor.Color>(MudBlazor.Color.Tertiary));
                 __builder3.AddAttribute(13, "Href", "/wallet");
                 __builder3.AddAttribute(14, "Icon", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(MudBlazor.Icons.Material.Filled.AccountBalanceWallet));
                 // The chip's close button is repurposed as a refresh button; CloseIcon below swaps
                 // its icon.
-                __builder3.AddAttribute(15, "OnClose", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback<MudBlazor.MudChip>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<MudBlazor.MudChip>(this, Refresh)));
+                __builder3.AddAttribute(15, "OnClose", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback<MudBlazor.MudChip<string>>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<MudBlazor.MudChip<string>>(this, Refresh)));
                 __builder3.AddAttribute(16, "CloseIcon", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(MudBlazor.Icons.Material.Filled.Refresh));
                 __builder3.AddAttribute(17, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder4) =>
                 {

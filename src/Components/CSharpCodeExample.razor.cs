@@ -36,14 +36,14 @@ namespace TgAdNetwork.Components
              builder.AddAttribute(1, "Row", true);
              builder.AddAttribute(2, "ChildContent", (RenderFragment)(childBuilder =>
              {
-                childBuilder.OpenComponent<MudChip>(3);
+                childBuilder.OpenComponent<MudChip<string>>(3);
                 childBuilder.AddAttribute(4, "Text", (string)localizer["CopyCode"]);
                 childBuilder.AddAttribute(5, "Color", Color.Info);
                 childBuilder.AddAttribute(6, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, CopyCode));
                 childBuilder.AddAttribute(7, "Icon", "<path d=\"M0 0h24v24H0z\" fill=\"none\"/><path d=\"M16 1H4c-1.1 0-2 .9-2 2v14h2V3h12V1zm3 4H8c-1.1 0-2 .9-2 2v14c0 1.1.9 2 2 2h11c1.1 0 2-.9 2-2V7c0-1.1-.9-2-2-2zm0 16H8V7h11v14z\"/>");
                 childBuilder.CloseComponent();
                 childBuilder.AddMarkupContent(8, "\r\n\r\n    ");
-                childBuilder.OpenComponent<MudChip>(9);
+                childBuilder.OpenComponent<MudChip<string>>(9);
                 childBuilder.AddAttribute(10, "Text", (string)localizer["Result"]);
                 childBuilder.AddAttribute(11, "Color", Color.Success);
                 childBuilder.AddAttribute(12, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, ResponseResultClicked));

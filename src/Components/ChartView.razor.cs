@@ -48,10 +48,9 @@ public class ChartView : ComponentBase, IDisposable
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
-        builder.OpenComponent<MudChipSet>(0);
-        builder.AddAttribute(1, "SelectedChipChanged", EventCallback.Factory.Create<MudChip>(this, chip => SelectedPeriodChanged(chip)));
-        builder.AddAttribute(2, "Mandatory", true);
-        builder.AddAttribute(3, "MultiSelection", false);
+        builder.OpenComponent<MudChipSet<int>>(0);
+        builder.AddAttribute(1, "SelectedValueChanged", EventCallback.Factory.Create<int>(this, days => SelectedPeriodChanged(days)));
+        builder.AddAttribute(2, "SelectionMode", SelectionMode.SingleSelection);
         builder.AddAttribute(4, "ChildContent", (RenderFragment)(chips =>
         {
             RenderPeriodChip(chips, 7, true);
@@ -60,11 +59,10 @@ public class ChartView : ComponentBase, IDisposable
         }));
         builder.CloseComponent();
 
-        builder.OpenComponent<MudChipSet>(10);
+        builder.OpenComponent<MudChipSet<SeriesType>>(10);
         builder.AddAttribute(11, "Style", "margin-bottom:10px;");
-        builder.AddAttribute(12, "SelectedChipChanged", EventCallback.Factory.Create<MudChip>(this, chip => SelectedSeriesTypeChanged(chip)));
-        builder.AddAttribute(13, "Mandatory", true);
-        builder.AddAttribute(14, "MultiSelection", false);
+        builder.AddAttribute(12, "SelectedValueChanged", EventCallback.Factory.Create<SeriesType>(this, type => SelectedSeriesTypeChanged(type)));
+        builder.AddAttribute(13, "SelectionMode", SelectionMode.SingleSelection);
         builder.AddAttribute(15, "ChildContent", (RenderFragment)(chips =>
         {
             RenderSeriesTypeChip(chips, localizer["Bars"], SeriesType.Bar, true, BarsIcon);
@@ -134,7 +132,7 @@ public class ChartView : ComponentBase, IDisposable
 
     private void RenderPeriodChip(RenderTreeBuilder builder, int days, bool isDefault)
     {
-        builder.OpenComponent<MudChip>(0);
+        builder.OpenComponent<MudChip<int>>(0);
         builder.AddAttribute(1, "Size", MudBlazor.Size.Small);
         builder.AddAttribute(2, "Variant", Variant.Filled);
         // Chips are disabled during a query, matching the guard in SelectedPeriodChanged.
@@ -149,7 +147,7 @@ public class ChartView : ComponentBase, IDisposable
 
     private void RenderSeriesTypeChip(RenderTreeBuilder builder, string text, SeriesType type, bool isDefault, string icon)
     {
-        builder.OpenComponent<MudChip>(0);
+        builder.OpenComponent<MudChip<SeriesType>>(0);
         builder.AddAttribute(1, "Size", MudBlazor.Size.Small);
         builder.AddAttribute(2, "Variant", Variant.Filled);
         builder.AddAttribute(3, "Text", text);
@@ -251,7 +249,7 @@ public class ChartView : ComponentBase, IDisposable
         }
     }
 
-    private void SelectedPeriodChanged(MudChip chip)
+    private void SelectedPeriodChanged(int days)
     {
         // Ignores clicks while a query is running, so a second request cannot interleave with the
         // first on the shared list.
@@ -260,21 +258,21 @@ public class ChartView : ComponentBase, IDisposable
 
         // MudChipSet also raises the event when the already selected chip is reported again;
         // re-querying the same period is skipped.
-        if (getDaysCount == (int)chip.Value)
+        if (getDaysCount == days)
             return;
 
-        getDaysCount = (int)chip.Value;
+        getDaysCount = days;
 
         QueryData();
     }
 
-    private async void SelectedSeriesTypeChanged(MudChip chip)
+    private async void SelectedSeriesTypeChanged(SeriesType type)
     {
         // Switching bars and lines only re-renders the existing data; no request is made.
-        if (seriesType == (SeriesType)chip.Value)
+        if (seriesType == type)
             return;
 
-        seriesType = (SeriesType)chip.Value;
+        seriesType = type;
 
         await _chart.RenderAsync();
     }

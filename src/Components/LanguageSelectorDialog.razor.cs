@@ -65,7 +65,7 @@ public partial class LanguageSelectorDialog
     /// Keeps the chips the user has chosen; Submit reads their values as the excluded language
     /// keys.
     /// </summary>
-    async Task InitSelected(MudChip[] slc)
+    async Task InitSelected(IReadOnlyCollection<string> slc)
     {
         selected = slc;
 
@@ -76,7 +76,7 @@ public partial class LanguageSelectorDialog
 
     bool loading = false;
 
-    MudChip[] selected = null;
+    IReadOnlyCollection<string> selected = null;
 
     /// <summary>
     /// The post's excluded languages are copied on the first render, and the chip set stays hidden
@@ -111,8 +111,7 @@ public partial class LanguageSelectorDialog
                 // With no chips selected, an empty list is sent, so no language is excluded.
                 if (selected != null && selected.Any())
                 {
-                    languagesExcluded = selected
-                        .Select(chip => (string)chip.Value).ToList();
+                    languagesExcluded = selected.ToList();
                 }
                 myPost.ExcludedLanguages = languagesExcluded;
 

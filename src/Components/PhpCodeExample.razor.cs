@@ -85,14 +85,14 @@ function sendPostToChat($chatId) {
         builder.AddAttribute(1, "Row", true);
         builder.AddAttribute(2, "ChildContent", (RenderFragment)(stack =>
         {
-            stack.OpenComponent<MudChip>(3);
+            stack.OpenComponent<MudChip<string>>(3);
             stack.AddAttribute(4, "Text", localizer["CopyCode"].Value);
             stack.AddAttribute(5, "Color", Color.Info);
             stack.AddAttribute(6, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, CopyCode));
             stack.AddAttribute(7, "Icon", "<path d=\"M0 0h24v24H0z\" fill=\"none\"/><path d=\"M16 1H4c-1.1 0-2 .9-2 2v14h2V3h12V1zm3 4H8c-1.1 0-2 .9-2 2v14c0 1.1.9 2 2 2h11c1.1 0 2-.9 2-2V7c0-1.1-.9-2-2-2zm0 16H8V7h11v14z\"/>");
             stack.CloseComponent();
             stack.AddMarkupContent(8, "\r\n\r\n    ");
-            stack.OpenComponent<MudChip>(9);
+            stack.OpenComponent<MudChip<string>>(9);
             stack.AddAttribute(10, "Text", localizer["Result"].Value);
             stack.AddAttribute(11, "Color", Color.Success);
             stack.AddAttribute(12, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, ResponseResultClicked));

@@ -72,14 +72,14 @@ async def show_advert(user_id: int):
             builder.AddAttribute(1, "Row", true);
             builder.AddAttribute(2, "ChildContent", (RenderFragment)(row =>
             {
-                row.OpenComponent<MudChip>(3);
+                row.OpenComponent<MudChip<string>>(3);
                 row.AddAttribute(4, "Text", localizer["CopyCode"].Value);
                 row.AddAttribute(5, "Color", Color.Info);
                 row.AddAttribute(6, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, CopyCode));
                 row.AddAttribute(7, "Icon", "<path d=\"M0 0h24v24H0z\" fill=\"none\"/><path d=\"M16 1H4c-1.1 0-2 .9-2 2v14h2V3h12V1zm3 4H8c-1.1 0-2 .9-2 2v14c0 1.1.9 2 2 2h11c1.1 0 2-.9 2-2V7c0-1.1-.9-2-2-2zm0 16H8V7h11v14z\"/>");
                 row.CloseComponent();
 
-                row.OpenComponent<MudChip>(8);
+                row.OpenComponent<MudChip<string>>(8);
                 row.AddAttribute(9, "Text", localizer["Result"].Value);
                 row.AddAttribute(10, "Color", Color.Success);
                 row.AddAttribute(11, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, ResponseResultClicked));

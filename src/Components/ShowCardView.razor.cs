@@ -149,7 +149,7 @@ namespace TgAdNetwork.Components
                             // empty tag is never drawn.
                             if (!string.IsNullOrWhiteSpace(_show.Language))
                             {
-                                infoRow.OpenComponent<MudChip>(77);
+                                infoRow.OpenComponent<MudChip<string>>(77);
                                 // The negative top margin lines the small chip up with the
                                 // Typo.input text beside it.
                                 infoRow.AddAttribute(78, "Style", "margin:0px;margin-top:-2px; ");

@@ -43,7 +43,7 @@ namespace TgAdNetwork.Components
                         // whitespace, so the name moves to the start of the row.
                         if (!string.IsNullOrWhiteSpace(_show.Language))
                         {
-                            header.OpenComponent<MudChip>(10);
+                            header.OpenComponent<MudChip<string>>(10);
                             header.AddAttribute(11, "Style", "margin-top:-1px;");
                             header.AddAttribute(12, "Color", Color.Inherit);
                             header.AddAttribute(13, "Size", Size.Small);
@@ -153,7 +153,7 @@ namespace TgAdNetwork.Components
                         {
                             if (!string.IsNullOrWhiteSpace(_show.ForUsername))
                             {
-                                footer.OpenComponent<MudChip>(82);
+                                footer.OpenComponent<MudChip<string>>(82);
                                 footer.AddAttribute(83, "Size", Size.Small);
                                 footer.AddAttribute(84, "Href", _show.PostLink);
                                 footer.AddAttribute(85, "Target", "_blank");

@@ -234,9 +234,9 @@ public class AccountPage : ComponentBase
         builder.OpenComponent<MudExpansionPanel>(0);
         builder.AddAttribute(1, "Style", PanelStyle);
         builder.AddAttribute(2, "Dense", true);
-        builder.AddAttribute(3, "DisableGutters", true);
+        builder.AddAttribute(3, "Gutters", false);
         builder.AddAttribute(4, "Text", Text("IncomesExpenses"));
-        builder.AddAttribute(5, "IsExpandedChanged", EventCallback.Factory.Create<bool>(this, ChartViewExpanded));
+        builder.AddAttribute(5, "ExpandedChanged", EventCallback.Factory.Create<bool>(this, ChartViewExpanded));
         builder.AddAttribute(6, "ChildContent", (RenderFragment)(panel =>
         {
             panel.OpenComponent<IncomesExpensesChartView>(0);

@@ -191,7 +191,7 @@ public class BotSettings : ComponentBase, IDisposable
                         __builder3.AddAttribute(51, "OnAdornmentClick", (object)(Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback<Microsoft.AspNetCore.Components.Web.MouseEventArgs>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, CopyApiToken))));
                         __builder3.AddAttribute(52, "Adornment", (object)(Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<MudBlazor.Adornment>(MudBlazor.Adornment.End)));
                         __builder3.AddAttribute(53, "Label", (object)(Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.String>(localizer["BotNetTokenDescription"])));
-                        __builder3.AddAttribute(54, "DisableUnderLine", (object)(Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Boolean>(true)));
+                        __builder3.AddAttribute(54, "Underline", (object)(Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Boolean>(false)));
                         __builder3.AddAttribute(55, "ReadOnly", (object)(Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Boolean>(true)));
                         // Read-only display of the network API token. It can change only through
                         // revoke or a server reply.
@@ -452,14 +452,14 @@ public class BotSettings : ComponentBase, IDisposable
                 ));
                 __builder2.CloseComponent();
             }
-            __builder2.OpenComponent<MudBlazor.MudChipSet>(209);
-            __builder2.AddAttribute(210, "SelectedValuesChanged", (object)(Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback<System.Collections.Generic.ICollection<System.Object>>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<System.Collections.Generic.ICollection<System.Object>>(this, MudChipChanged))));
-            __builder2.AddAttribute(211, "Filter", (object)(Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Boolean>(true)));
-            // Mandatory keeps exactly one chip selected, so the view is always either released ads
-            // or exceptions.
-            __builder2.AddAttribute(212, "Mandatory", (object)(Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Boolean>(true)));
+            __builder2.OpenComponent<MudBlazor.MudChipSet<object>>(209);
+            __builder2.AddAttribute(210, "SelectedValuesChanged", (object)(Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback<System.Collections.Generic.IReadOnlyCollection<System.Object>>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<System.Collections.Generic.IReadOnlyCollection<System.Object>>(this, MudChipChanged))));
+            __builder2.AddAttribute(211, "CheckMark", (object)(Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Boolean>(true)));
+            // Single selection keeps exactly one chip selected, so the view is always either released
+            // ads or exceptions.
+            __builder2.AddAttribute(212, "SelectionMode", (object)(Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<MudBlazor.SelectionMode>(MudBlazor.SelectionMode.SingleSelection)));
             __builder2.AddAttribute(213, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder3) => {
-                __builder3.OpenComponent<MudBlazor.MudChip>(214);
+                __builder3.OpenComponent<MudBlazor.MudChip<object>>(214);
                 // The released-ads view is selected when the page opens, matching _showExceptions
                 // starting as false.
                 __builder3.AddAttribute(215, "Default", (object)(Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Boolean?>(true)));
@@ -468,7 +468,7 @@ public class BotSettings : ComponentBase, IDisposable
                 __builder3.AddAttribute(218, "Text", (object)(Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.String>(localizer["ReleasedAds"])));
                 __builder3.CloseComponent();
                 __builder3.AddMarkupContent(219, "\r\n        ");
-                __builder3.OpenComponent<MudBlazor.MudChip>(220);
+                __builder3.OpenComponent<MudBlazor.MudChip<object>>(220);
                 __builder3.AddAttribute(221, "Value", (object)(Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Object>(true)));
                 __builder3.AddAttribute(222, "SelectedColor", (object)(Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<MudBlazor.Color>(MudBlazor.Color.Warning)));
                 __builder3.AddAttribute(223, "Text", (object)(Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.String>(localizer["Exceptions"])));
@@ -583,7 +583,7 @@ public class BotSettings : ComponentBase, IDisposable
                             __builder4.AddAttribute(279, "Justify", (object)(Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Nullable<MudBlazor.Justify>>(MudBlazor.Justify.Center)));
                             __builder4.AddAttribute(280, "Row", (object)(Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Boolean>(true)));
                             __builder4.AddAttribute(281, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder5) => {
-                                __builder5.OpenComponent<MudBlazor.MudChip>(282);
+                                __builder5.OpenComponent<MudBlazor.MudChip<string>>(282);
                                 __builder5.AddAttribute(283, "Href", (object)(Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.String>(exception.PostLink)));
                                 __builder5.AddAttribute(284, "Target", "_blank");
                                 __builder5.AddAttribute(285, "Text", (object)(Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.String>(exception.ForUsername)));
@@ -766,9 +766,9 @@ public class BotSettings : ComponentBase, IDisposable
     }
 
 
-    private void MudChipChanged(ICollection<object> val)
+    private void MudChipChanged(IReadOnlyCollection<object> val)
     {
-        // With Mandatory set, the collection normally holds the single selected chip value.
+        // With single selection, the collection normally holds the single selected chip value.
         var newVal = val.FirstOrDefault();
 
         // The two chips carry bool values: false for released ads (the default chip) and true for

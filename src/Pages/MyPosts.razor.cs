@@ -23,7 +23,8 @@ public class MyPosts : ComponentBase, IDisposable
     /// Reference captured when the chip set renders; TagClicked uses it to clear the chip
     /// selection.
     /// </summary>
-    MudChipSet _filter;
+    MudChipSet<int> _filter;
+    IReadOnlyCollection<int> _filterSelection;
     /// <summary>
     /// Text, ButtonText, ButtonUrl
     /// </summary>
@@ -85,10 +86,11 @@ public class MyPosts : ComponentBase, IDisposable
     /// Chip values are set in RenderFilterChip: 1 = all, 2 = active only, 3 = archive, 4 =
     /// favourites. Any filter change clears the tag and goes back to the first page.
     /// </summary>
-    private async Task MudChipChanged(ICollection<object> val)
+    private async Task MudChipChanged(IReadOnlyCollection<int> val)
     {
         _tagSelected = string.Empty;
-        var first = val.FirstOrDefault() as int?;
+        _filterSelection = val;
+        var first = val.FirstOrDefault();
         if (first == 3) //archived
             {
                 _showArchived = true;
@@ -126,7 +128,7 @@ public class MyPosts : ComponentBase, IDisposable
     /// </summary>
     private async void TagClicked(string tag)
     {
-        _filter.SelectedChips = null;
+        _filterSelection = Array.Empty<int>();
         _showArchived = _showActiveOnly = _showFavouriteOnly = false;
         
         _tagSelected = tag;
@@ -437,14 +439,14 @@ public class MyPosts : ComponentBase, IDisposable
         builder.CloseComponent();
 
         builder.OpenComponent<MudExpansionPanel>(14);
-        builder.AddAttribute(15, "DisableGutters", true);
+        builder.AddAttribute(15, "Gutters", false);
         builder.AddAttribute(16, "Dense", true);
         builder.AddAttribute(17, "Text", localizer["CreateCampaign"].Value);
         builder.AddAttribute(18, "Style", "border-radius:10px;\r\n" + PanelBackground + "color:white;font-weight:500;");
         builder.AddAttribute(19, "Icon", AddIcon);
         // Two-way binding, so the code and the user can both open or close the panel.
-        builder.AddAttribute(20, "IsExpanded", CreateCampaignExpanded);
-        builder.AddAttribute(21, "IsExpandedChanged", EventCallback.Factory.Create<bool>(this, value => CreateCampaignExpanded = value));
+        builder.AddAttribute(20, "Expanded", CreateCampaignExpanded);
+        builder.AddAttribute(21, "ExpandedChanged", EventCallback.Factory.Create<bool>(this, value => CreateCampaignExpanded = value));
         builder.AddAttribute(22, "ChildContent", (RenderFragment)RenderCreatePostPaper);
         builder.CloseComponent();
 
@@ -465,12 +467,12 @@ public class MyPosts : ComponentBase, IDisposable
 
     void RenderFilterBar(RenderTreeBuilder builder)
     {
-        builder.OpenComponent<MudChipSet>(100);
-        builder.AddAttribute(101, "SelectedValuesChanged", EventCallback.Factory.Create<ICollection<object>>(this, MudChipChanged));
-        builder.AddAttribute(102, "s", true);
-        builder.AddAttribute(103, "Filter", true);
-        // Mandatory keeps one chip always selected. The "All" chip is the default.
-        builder.AddAttribute(104, "Mandatory", true);
+        builder.OpenComponent<MudChipSet<int>>(100);
+        builder.AddAttribute(101, "SelectedValuesChanged", EventCallback.Factory.Create<IReadOnlyCollection<int>>(this, MudChipChanged));
+        builder.AddAttribute(102, "SelectedValues", _filterSelection);
+        builder.AddAttribute(103, "CheckMark", true);
+        // Single selection keeps one chip always selected. The "All" chip is the default.
+        builder.AddAttribute(104, "SelectionMode", SelectionMode.SingleSelection);
         builder.AddAttribute(105, "ChildContent", (RenderFragment)(chips =>
         {
             RenderFilterChip(chips, 2, Color.Success, "ActiveOnly", PlayIcon);
@@ -484,7 +486,7 @@ public class MyPosts : ComponentBase, IDisposable
             RenderFilterChip(chips, 3, Color.Warning, "Archive",
                 "<path d=\"M0 0h24v24H0z\" fill=\"none\"/><path d=\"M6 19c0 1.1.9 2 2 2h8c1.1 0 2-.9 2-2V7H6v12zM19 4h-3.5l-1-1h-5l-1 1H5v2h14V4z\"/>");
         }));
-        builder.AddComponentReferenceCapture(106, chipSet => _filter = (MudChipSet)chipSet);
+        builder.AddComponentReferenceCapture(106, chipSet => _filter = (MudChipSet<int>)chipSet);
         builder.CloseComponent();
 
         builder.OpenComponent<MudSpacer>(107);
@@ -505,11 +507,11 @@ public class MyPosts : ComponentBase, IDisposable
     /// </summary>
     void RenderFilterChip(RenderTreeBuilder builder, int value, Color selectedColor, string textKey, string icon, bool isDefault = false)
     {
-        builder.OpenComponent<MudChip>(1);
+        builder.OpenComponent<MudChip<int>>(1);
         builder.AddAttribute(2, "Disabled", _loadingPage);
         if (isDefault)
             builder.AddAttribute(3, "Default", (bool?)true);
-        builder.AddAttribute(4, "Value", (object)value);
+        builder.AddAttribute(4, "Value", value);
         builder.AddAttribute(5, "SelectedColor", selectedColor);
         builder.AddAttribute(6, "Text", localizer[textKey].Value);
         builder.AddAttribute(7, "Icon", icon);
@@ -574,7 +576,7 @@ public class MyPosts : ComponentBase, IDisposable
                         menu.OpenComponent<MudMenuItem>(228);
                         // Each item captures its own tag, so the click passes the tag that was
                         // shown.
-                        menu.AddAttribute(229, "OnAction", EventCallback.Factory.Create<EventArgs>(this, () => TagClicked(tag.Tag)));
+                        menu.AddAttribute(229, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, () => TagClicked(tag.Tag)));
                         menu.AddAttribute(230, "ChildContent", (RenderFragment)(item =>
                         {
                             item.AddContent(231, tag.Tag);
@@ -705,7 +707,7 @@ public class MyPosts : ComponentBase, IDisposable
 
         builder.OpenComponent<MudExpansionPanels>(365);
         builder.AddAttribute(366, "MultiExpansion", true);
-        builder.AddAttribute(367, "DisableBorders", true);
+        builder.AddAttribute(367, "Outlined", false);
         builder.AddAttribute(368, "Elevation", 5);
         builder.AddAttribute(369, "ChildContent", (RenderFragment)(panels =>
         {
@@ -873,7 +875,7 @@ public class MyPosts : ComponentBase, IDisposable
         builder.OpenComponent<MudExpansionPanel>(0);
         builder.AddAttribute(1, "Style", "background:transparent;color:white;");
         builder.AddAttribute(2, "Text", localizer[titleKey].Value);
-        builder.AddAttribute(3, "IsInitiallyExpanded", false);
+        builder.AddAttribute(3, "Expanded", false);
         builder.AddAttribute(4, "ChildContent", (RenderFragment)(panel =>
         {
             // Each line of the localized text becomes its own MudText. Blank lines become line

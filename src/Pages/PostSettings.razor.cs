@@ -516,7 +516,7 @@ namespace TgAdNetwork.Pages
             header.AddAttribute(118, "Text", localizer["NumberOfPublishedAds"].Value);
             header.AddAttribute(119, "ChildContent", (RenderFragment)(tooltip =>
             {
-                tooltip.OpenComponent<MudChip>(120);
+                tooltip.OpenComponent<MudChip<string>>(120);
                 tooltip.AddAttribute(121, "Color", Color.Primary);
                 tooltip.AddAttribute(122, "Icon", "<path d=\"M0 0h24v24H0z\" fill=\"none\"/><path d=\"M12 4.5C7 4.5 2.73 7.61 1 12c1.73 4.39 6 7.5 11 7.5s9.27-3.11 11-7.5c-1.73-4.39-6-7.5-11-7.5zM12 17c-2.76 0-5-2.24-5-5s2.24-5 5-5 5 2.24 5 5-2.24 5-5 5zm0-8c-1.66 0-3 1.34-3 3s1.34 3 3 3 3-1.34 3-3-1.34-3-3-3z\"/>");
                 tooltip.AddAttribute(123, "Size", Size.Small);
