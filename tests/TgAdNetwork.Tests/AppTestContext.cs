@@ -1,0 +1,87 @@
+using System.Net.Http.Headers;
+using System.Net.Http.Json;
+using Bunit;
+using DataTransferObjects;
+using Microsoft.AspNetCore.Authorization;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.DependencyInjection.Extensions;
+
+namespace TgAdNetwork.Tests;
+
+/// <summary>
+/// The stand-in API, hosted in process with fresh state; Telegram id 1001 is an admin.
+/// </summary>
+public sealed class StandInApi : WebApplicationFactory<Program>
+{
+    public const long AdminId = 1001;
+
+    protected override void ConfigureWebHost(IWebHostBuilder builder)
+        => builder.UseSetting("AdminTelegramIds", AdminId.ToString());
+}
+
+/// <summary>
+/// Renders the client's components with the services Program.cs registers, calling the stand-in
+/// API in process.
+/// </summary>
+public abstract class AppTestContext : BunitContext, IDisposable
+{
+    protected StandInApi Api { get; } = new();
+
+    protected AppTestContext()
+    {
+        JSInterop.Mode = JSRuntimeMode.Loose;
+        // bUnit's placeholders give way to the app's own authorization.
+        Services.RemoveAll<IAuthorizationService>();
+        Services.RemoveAll<IAuthorizationPolicyProvider>();
+        Services.AddTgAdNetwork(new Uri("http://localhost/"), Api.Server.CreateHandler());
+        Services.AddSingleton<IConfiguration>(new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string>
+        {
+            ["TelegramWidgetAddress"] = "http://localhost/telegram-widget.js",
+            ["TelegramBotName"] = "TestBot"
+        }).Build());
+    }
+
+    /// <summary>
+    /// Signs in as the widget would, through the client's SignInWithTelegram.
+    /// </summary>
+    protected Task SignIn(long telegramId, string name = "Ann", string username = "ann")
+        => Services.GetRequiredService<SignInWithTelegram>().OnTelegramAuth(new TelegramUserDto { Id = telegramId, FirstName = name, Username = username });
+
+    /// <summary>
+    /// The API as the signed-in user calls it.
+    /// </summary>
+    protected HttpClient Http => Services.GetRequiredService<HttpClient>();
+
+    /// <summary>
+    /// Renders the whole app at the address, as the browser would open it.
+    /// </summary>
+    protected IRenderedComponent<App> Open(string address)
+    {
+        Services.GetRequiredService<NavigationManager>().NavigateTo(address);
+        return Render<App>();
+    }
+
+    /// <summary>
+    /// What a bot of the user sends to the ad API: one show to the chat.
+    /// </summary>
+    protected async Task<int> SendPost(string botAccessToken, long chatId, string languageCode = null)
+    {
+        using var bot = Api.CreateClient();
+        bot.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("bearer", botAccessToken);
+        var response = await bot.PostAsJsonAsync("ad/SendPost", new { SendToChatId = chatId, LanguageCode = languageCode });
+        return (await response.Content.ReadFromJsonAsync<Dictionary<string, int>>())["SendPostResult"];
+    }
+
+    /// <summary>
+    /// MudBlazor's services are disposed asynchronously only.
+    /// </summary>
+    void IDisposable.Dispose()
+    {
+        DisposeAsync().AsTask().GetAwaiter().GetResult();
+        Api.Dispose();
+    }
+}
