@@ -96,10 +96,10 @@ public class BalanceView : ComponentBase
     protected override async void OnAfterRender(bool firstRender)
     {
         base.OnAfterRender(firstRender);
-        // While the balance is still "-" (no successful fetch yet), every render retries the
-        // fetch, and each fetch ends in StateHasChanged, so a failing endpoint keeps
-        // re-requesting. The non-short-circuit | evaluates both operands, which is harmless here.
-        if (_balance == "-" | firstRender)
+        // Fetched on the first render only: each fetch ends in StateHasChanged, so fetching again
+        // on later renders would re-request without end while the balance can't be had. The
+        // chip's refresh icon fetches it again.
+        if (firstRender)
         {
             await Refresh();
         }

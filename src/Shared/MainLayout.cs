@@ -109,7 +109,13 @@ public class MainLayout : LayoutComponentBase
         builder.OpenComponent<PriceView>(13);
         builder.CloseComponent();
 
-        builder.OpenComponent<BalanceView>(14);
+        // Created when the user signs in, so the balance is fetched for that user.
+        builder.OpenComponent<AuthorizeView>(14);
+        builder.AddAttribute(24, "Authorized", (RenderFragment<AuthenticationState>)(context => balance =>
+        {
+            balance.OpenComponent<BalanceView>(25);
+            balance.CloseComponent();
+        }));
         builder.CloseComponent();
 
         builder.OpenComponent<MudToggleIconButton>(15);

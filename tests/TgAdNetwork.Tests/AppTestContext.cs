@@ -10,6 +10,8 @@ using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.DependencyInjection.Extensions;
 
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace TgAdNetwork.Tests;
 
 /// <summary>
@@ -23,6 +25,16 @@ public sealed class StandInApi : WebApplicationFactory<Program>
         => builder.UseSetting("AdminTelegramIds", AdminId.ToString());
 }
 
+public sealed class RequestLog(List<string> requests) : DelegatingHandler
+{
+    protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+    {
+        lock (requests)
+            requests.Add(request.RequestUri!.PathAndQuery);
+        return base.SendAsync(request, cancellationToken);
+    }
+}
+
 /// <summary>
 /// Renders the client's components with the services Program.cs registers, calling the stand-in
 /// API in process.
@@ -31,13 +43,18 @@ public abstract class AppTestContext : BunitContext, IDisposable
 {
     protected StandInApi Api { get; } = new();
 
+    /// <summary>
+    /// The paths and queries of the client's API calls, in order.
+    /// </summary>
+    protected List<string> Requests { get; } = new();
+
     protected AppTestContext()
     {
         JSInterop.Mode = JSRuntimeMode.Loose;
         // bUnit's placeholders give way to the app's own authorization.
         Services.RemoveAll<IAuthorizationService>();
         Services.RemoveAll<IAuthorizationPolicyProvider>();
-        Services.AddTgAdNetwork(new Uri("http://localhost/"), Api.Server.CreateHandler());
+        Services.AddTgAdNetwork(new Uri("http://localhost/"), new RequestLog(Requests) { InnerHandler = Api.Server.CreateHandler() });
         Services.AddSingleton<IConfiguration>(new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string>
         {
             ["TelegramWidgetAddress"] = "http://localhost/telegram-widget.js",
