@@ -253,8 +253,8 @@ public class AccountPage : ComponentBase
         AddHeading(builder, "AdBuying");
         AddDescription(builder, "AdBuyingDescription");
         AddCostLine(builder, "CostOfPlacement", true, " ", "1");
-        AddCostLine(builder, "CostOf1000Placements", true, " ", "10000");
-        // Buying prices are fixed: 1 point per placement and 10000 per 1,000 placements, so 10,000
+        AddCostLine(builder, "CostOf1000Placements", true, " ", "1000");
+        // Buying prices are fixed: 1 point per placement and 1000 per 1,000 placements, so 10,000
         // publications cost 10 * _rate dollars.
         AddCostLine(builder, "CostInDollarsFor10000", true, " $", 10d * _rate);
     }
@@ -264,9 +264,9 @@ public class AccountPage : ComponentBase
         AddHeading(builder, "AdSelling");
         AddDescription(builder, "AdSellingDescription");
         AddCostLine(builder, "CostOfPlacement", true, " ", _user.Rate);
-        // Selling prices scale with the member's own rate, e.g. a Rate of 0.5 shows 5000 per 1,000
+        // Selling prices scale with the member's own rate, e.g. a Rate of 0.5 shows 500 per 1,000
         // placements and 10 * 0.5 * _rate dollars per 10,000.
-        AddCostLine(builder, "CostOf1000Placements", true, " ", 10000d * _user.Rate);
+        AddCostLine(builder, "CostOf1000Placements", true, " ", 1000d * _user.Rate);
         AddCostLine(builder, "CostInDollarsFor10000", true, " $", 10d * _user.Rate * _rate);
     }
 
@@ -275,7 +275,7 @@ public class AccountPage : ComponentBase
         AddHeading(builder, "RunningOwnAds");
         AddDescription(builder, "RunningOwnAdsDescription");
         AddCostLine(builder, "CostOfPlacement", false, "", _user.OwnRate);
-        AddCostLine(builder, "CostOf1000Placements", false, "", 10000d * _user.OwnRate);
+        AddCostLine(builder, "CostOf1000Placements", false, "", 1000d * _user.OwnRate);
         // Only this dollar figure is formatted to two decimals; the buying and selling dollar
         // lines pass the raw double.
         AddCostLine(builder, "CostInDollarsFor10000", false, "$", (10d * _user.OwnRate * _rate).ToString("F2"));
