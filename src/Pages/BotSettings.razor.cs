@@ -453,7 +453,7 @@ public class BotSettings : ComponentBase, IDisposable
                 __builder2.CloseComponent();
             }
             __builder2.OpenComponent<MudBlazor.MudChipSet<object>>(209);
-            __builder2.AddAttribute(210, "SelectedValuesChanged", (object)(Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback<System.Collections.Generic.IReadOnlyCollection<System.Object>>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<System.Collections.Generic.IReadOnlyCollection<System.Object>>(this, MudChipChanged))));
+            __builder2.AddAttribute(210, "SelectedValueChanged", (object)(Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback<System.Object>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<System.Object>(this, value => MudChipChanged(new[] { value })))));
             __builder2.AddAttribute(211, "CheckMark", (object)(Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Boolean>(true)));
             // Single selection keeps exactly one chip selected, so the view is always either released
             // ads or exceptions.
@@ -524,6 +524,12 @@ public class BotSettings : ComponentBase, IDisposable
                         __builder3.CloseComponent();
                     }
                     ));
+                    __builder2.CloseComponent();
+                }
+                else if (_loadingPage)
+                {
+                    // Placeholder cards while the first page of shows loads.
+                    __builder2.OpenComponent<TgAdNetwork.Components.ShowSkeletonView>(330);
                     __builder2.CloseComponent();
                 }
             }

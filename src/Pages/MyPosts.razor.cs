@@ -24,7 +24,10 @@ public class MyPosts : ComponentBase, IDisposable
     /// selection.
     /// </summary>
     MudChipSet<int> _filter;
-    IReadOnlyCollection<int> _filterSelection;
+    /// <summary>
+    /// Counts the tag clicks; each one renders the chip set anew with no chip selected.
+    /// </summary>
+    int _filterResets;
     /// <summary>
     /// Text, ButtonText, ButtonUrl
     /// </summary>
@@ -89,7 +92,6 @@ public class MyPosts : ComponentBase, IDisposable
     private async Task MudChipChanged(IReadOnlyCollection<int> val)
     {
         _tagSelected = string.Empty;
-        _filterSelection = val;
         var first = val.FirstOrDefault();
         if (first == 3) //archived
             {
@@ -128,7 +130,7 @@ public class MyPosts : ComponentBase, IDisposable
     /// </summary>
     private async void TagClicked(string tag)
     {
-        _filterSelection = Array.Empty<int>();
+        _filterResets++;
         _showArchived = _showActiveOnly = _showFavouriteOnly = false;
         
         _tagSelected = tag;
@@ -468,8 +470,8 @@ public class MyPosts : ComponentBase, IDisposable
     void RenderFilterBar(RenderTreeBuilder builder)
     {
         builder.OpenComponent<MudChipSet<int>>(100);
-        builder.AddAttribute(101, "SelectedValuesChanged", EventCallback.Factory.Create<IReadOnlyCollection<int>>(this, MudChipChanged));
-        builder.AddAttribute(102, "SelectedValues", _filterSelection);
+        builder.SetKey(_filterResets);
+        builder.AddAttribute(101, "SelectedValueChanged", EventCallback.Factory.Create<int>(this, value => MudChipChanged(new[] { value })));
         builder.AddAttribute(103, "CheckMark", true);
         // Single selection keeps one chip always selected. The "All" chip is the default.
         builder.AddAttribute(104, "SelectionMode", SelectionMode.SingleSelection);
@@ -509,7 +511,7 @@ public class MyPosts : ComponentBase, IDisposable
     {
         builder.OpenComponent<MudChip<int>>(1);
         builder.AddAttribute(2, "Disabled", _loadingPage);
-        if (isDefault)
+        if (isDefault && _filterResets == 0)
             builder.AddAttribute(3, "Default", (bool?)true);
         builder.AddAttribute(4, "Value", value);
         builder.AddAttribute(5, "SelectedColor", selectedColor);

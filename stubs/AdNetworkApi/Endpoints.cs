@@ -357,7 +357,7 @@ public static class Endpoints
         wallet.MapGet("getbalance", (ClaimsPrincipal principal, Store store) =>
         {
             lock (store.Lock)
-                return Results.Ok(new BalanceDto { Balance = principal.CurrentUser(store).Balance });
+                return Results.Ok(new BalanceDto { Balance = (double)principal.CurrentUser(store).Balance });
         });
         wallet.MapGet("GetIncomesExpenses", (int getDaysCount, ClaimsPrincipal principal, Store store) =>
         {
@@ -370,8 +370,8 @@ public static class Endpoints
                     Year = d.Day.Year,
                     Month = d.Day.Month,
                     Day = d.Day.Day,
-                    Incomes = d.Shows.Where(s => store.Bots[s.BotId].OwnerId == userId).Sum(s => s.Earned),
-                    Expenses = d.Shows.Where(s => store.Posts[s.PostId].OwnerId == userId).Sum(s => s.Charged)
+                    Incomes = (double)d.Shows.Where(s => store.Bots[s.BotId].OwnerId == userId).Sum(s => s.Earned),
+                    Expenses = (double)d.Shows.Where(s => store.Posts[s.PostId].OwnerId == userId).Sum(s => s.Charged)
                 }).ToList());
             }
         });
@@ -386,14 +386,15 @@ public static class Endpoints
             lock (store.Lock)
             {
                 var user = principal.CurrentUser(store);
-                if (dto.Publications > user.Balance)
+                var publications = (decimal)dto.Publications;
+                if (publications > user.Balance)
                     return Results.BadRequest();
-                user.Balance -= dto.Publications;
+                user.Balance -= publications;
                 var payout = new PayoutRequest
                 {
                     Id = store.NextId(),
                     UserId = user.TelegramId,
-                    Publications = dto.Publications,
+                    Publications = publications,
                     ToBePaid = dto.Publications / 1000d * store.Rate,
                     UsdtWallet = dto.UsdtWallet.Trim(),
                     Status = PayoutStatus.Pending,

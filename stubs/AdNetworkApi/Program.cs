@@ -13,8 +13,8 @@ var signingKey = new SymmetricSecurityKey(Encoding.UTF8.GetBytes(config["TokenSi
 builder.Services.AddSingleton(new Store
 {
     Rate = config.GetValue("Rate", 1.5),
-    SellRate = config.GetValue("SellRate", 0.7),
-    OwnRate = config.GetValue("OwnRate", 0.3)
+    SellRate = config.GetValue("SellRate", 0.7m),
+    OwnRate = config.GetValue("OwnRate", 0.3m)
 });
 builder.Services.AddSingleton(new Tokens(signingKey,
     (config["AdminTelegramIds"] ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries).Select(long.Parse).ToHashSet()));

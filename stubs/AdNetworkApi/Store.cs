@@ -12,9 +12,9 @@ public class User
     public string Name { get; set; }
     public string Username { get; set; }
     public string PhotoUrl { get; set; }
-    public double Balance { get; set; }
-    public double Earned { get; set; }
-    public double Spent { get; set; }
+    public decimal Balance { get; set; }
+    public decimal Earned { get; set; }
+    public decimal Spent { get; set; }
     public List<DepositDto> Deposits { get; } = new();
     public HashSet<long> FavouriteBotIds { get; } = new();
     public List<string> RedirectLinks { get; } = new();
@@ -65,15 +65,15 @@ public class Show
     /// <summary>
     /// Publications charged to the advertiser and credited to the bot's owner.
     /// </summary>
-    public double Charged { get; set; }
-    public double Earned { get; set; }
+    public decimal Charged { get; set; }
+    public decimal Earned { get; set; }
 }
 
 public class PayoutRequest
 {
     public long Id { get; set; }
     public long UserId { get; set; }
-    public double Publications { get; set; }
+    public decimal Publications { get; set; }
     public double ToBePaid { get; set; }
     public string UsdtWallet { get; set; }
     public PayoutStatus Status { get; set; }
@@ -115,11 +115,11 @@ public class Store
     /// <summary>
     /// Publications a bot's owner earns for a placement at the base price.
     /// </summary>
-    public double SellRate { get; init; } = 0.7;
+    public decimal SellRate { get; init; } = 0.7m;
     /// <summary>
     /// Publications a placement of one's own post on one's own bot costs at the base price.
     /// </summary>
-    public double OwnRate { get; init; } = 0.3;
+    public decimal OwnRate { get; init; } = 0.3m;
 
     public long NextId() => ++_lastId;
 
@@ -159,9 +159,9 @@ public class Store
     /// bot it costs OwnRate instead and earns nothing. The bot's owner earns SellRate, raised the
     /// same way.
     /// </summary>
-    public (double Charged, double Earned) Price(Post post, Bot bot)
+    public (decimal Charged, decimal Earned) Price(Post post, Bot bot)
     {
-        var factor = 1 + post.ExtraRate / 100d;
+        var factor = 1 + post.ExtraRate / 100m;
         return post.OwnerId == bot.OwnerId ? (OwnRate * factor, 0) : (factor, SellRate * factor);
     }
 
@@ -267,11 +267,11 @@ public class Store
         Name = user.Name,
         Username = user.Username,
         PhotoUrl = user.PhotoUrl,
-        Earned = user.Earned,
-        Spent = user.Spent,
-        Rate = SellRate,
-        OwnRate = OwnRate,
-        Balance = user.Balance,
+        Earned = (double)user.Earned,
+        Spent = (double)user.Spent,
+        Rate = (double)SellRate,
+        OwnRate = (double)OwnRate,
+        Balance = (double)user.Balance,
         LastDeposits = user.Deposits.OrderByDescending(d => d.DateCreated).Take(10).ToList()
     };
 
@@ -347,7 +347,7 @@ public class Store
     {
         Id = request.Id,
         PayoutStatus = request.Status,
-        Publications = request.Publications,
+        Publications = (double)request.Publications,
         ToBePaid = request.ToBePaid,
         UsdtWallet = request.UsdtWallet,
         DateCreated = request.Created

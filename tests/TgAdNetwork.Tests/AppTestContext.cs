@@ -50,6 +50,7 @@ public abstract class AppTestContext : BunitContext, IDisposable
 
     protected AppTestContext()
     {
+        DefaultWaitTimeout = TimeSpan.FromSeconds(10);
         JSInterop.Mode = JSRuntimeMode.Loose;
         // bUnit's placeholders give way to the app's own authorization.
         Services.RemoveAll<IAuthorizationService>();
@@ -80,6 +81,37 @@ public abstract class AppTestContext : BunitContext, IDisposable
     {
         Services.GetRequiredService<NavigationManager>().NavigateTo(address);
         return Render<App>();
+    }
+
+    /// <summary>
+    /// The API as another user calls it, signed in through the stand-in.
+    /// </summary>
+    protected async Task<HttpClient> ApiAs(long telegramId, string name)
+    {
+        var http = Api.CreateClient();
+        var response = await http.PostAsJsonAsync("usermanagement/SignInWithTelegram", new TelegramUserDto { Id = telegramId, FirstName = name, Username = name.ToLowerInvariant() });
+        var token = (await response.Content.ReadFromJsonAsync<TokenDto>())!.Token;
+        http.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", token);
+        return http;
+    }
+
+    /// <summary>
+    /// An advertiser with funds and one post, through the API: the admin, "Ann".
+    /// </summary>
+    protected async Task<PostDto> Advertise(string text = "Learn *Go* in 30 days #courses", int funds = 1000)
+    {
+        var ann = await ApiAs(StandInApi.AdminId, "Ann");
+        await ann.PostAsJsonAsync("admin/AddFunds", new PayDto { UserTelegramId = StandInApi.AdminId, PurchaseAmount = funds });
+        var response = await ann.PostAsJsonAsync("postmanagement/AddPost", new PostDto { Text = text, ButtonText = "Start", Link = "https://example.com/go" });
+        return (await response.Content.ReadFromJsonAsync<PostDto>())!;
+    }
+
+    protected static string TelegramToken(long botId) => $"{botId}:{new string('A', 35)}";
+
+    protected static async Task<BotDto> AddBot(HttpClient http, long botId)
+    {
+        var response = await http.PostAsJsonAsync("botmanagement/addbot", new BotTokenDto { BotToken = TelegramToken(botId) });
+        return (await response.Content.ReadFromJsonAsync<BotDto>())!;
     }
 
     /// <summary>

@@ -78,8 +78,9 @@ public class SignInTests : AppTestContext
         app.Find(".mud-chip-close-button").Click();
         app.WaitForAssertion(() => Assert.Equal(2, Requests.Count(r => r == "/wallet/getbalance")));
 
+        app.WaitForAssertion(() => Assert.Contains("2000", app.Find(".mud-badge-root").TextContent));
         app.Find(".mud-badge-root .mud-chip").Click();
-        Assert.EndsWith("/wallet", Services.GetRequiredService<NavigationManager>().Uri);
+        app.WaitForAssertion(() => Assert.EndsWith("/wallet", Services.GetRequiredService<NavigationManager>().Uri));
     }
 
     [Fact]
@@ -89,5 +90,27 @@ public class SignInTests : AppTestContext
 
         Thread.Sleep(500);
         Assert.Single(Requests, "/wallet/getbalance");
+    }
+
+    [Fact]
+    public async Task Dark_mode_switch_changes_the_theme_and_an_open_chart_follows()
+    {
+        await SignIn(2002, "Bob");
+        await AddBot(Http, 777);
+        var app = Open("/MyBots");
+        app.WaitForAssertion(() => app.FindAll(".mud-expand-panel-header").Single(h => h.TextContent.Contains("Ads per day")).Click());
+        app.WaitForAssertion(() => Assert.Contains("#212121", app.Find(".apex-chart").GetAttribute("style")));
+
+        app.Find("button[title='Dark mode']").Click();
+        try
+        {
+            Assert.True(app.FindComponent<MudBlazor.MudThemeProvider>().Instance.IsDarkMode);
+            app.WaitForAssertion(() => Assert.Contains("#f5f5f5", app.Find(".apex-chart").GetAttribute("style")));
+        }
+        finally
+        {
+            app.Find("button[title='Dark mode']").Click();
+        }
+        Assert.False(Shared.MainLayout.IsDarkModeStatic);
     }
 }
