@@ -104,17 +104,16 @@ public partial class LanguageSelectorDialog
         {
             submitting = true;
 
+            List<string> languagesExcluded = new List<string>();
+
+            // With no chips selected, an empty list is sent, so no language is excluded.
+            if (selected != null && selected.Any())
+            {
+                languagesExcluded = selected.ToList();
+            }
+
             if (myPost.Id != 0) // edit mode
             {
-                List<string> languagesExcluded = new List<string>();
-
-                // With no chips selected, an empty list is sent, so no language is excluded.
-                if (selected != null && selected.Any())
-                {
-                    languagesExcluded = selected.ToList();
-                }
-                myPost.ExcludedLanguages = languagesExcluded;
-
                 var patchResult = await HttpClient
                     .PostAsJsonAsync("postmanagement/SetExcludedLanguages",
                     new DataTransferObjects.PostDto()
@@ -123,16 +122,13 @@ public partial class LanguageSelectorDialog
                         ExcludedLanguages = languagesExcluded
                     });
 
-                // The dialog stays open on a failed response; since myPost was already updated
-                // locally, it keeps the new list.
                 if (!patchResult.IsSuccessStatusCode)
                 {
                     return;
                 }
-                
-                myPost.ExcludedLanguages = languagesExcluded;
             }
 
+            myPost.ExcludedLanguages = languagesExcluded;
             MudDialog.Close(DialogResult.Ok(true));
         }
         catch { }

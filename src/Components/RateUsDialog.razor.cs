@@ -110,10 +110,10 @@ namespace TgAdNetwork.Components
 
         private string GetUri()
         {
-            // Next(0, 100) yields 0 to 99, and values 0 to 50 pick Product Hunt. That gives 51 of
-            // 100 outcomes to Product Hunt and 49 to Trustpilot.
+            // Next(0, 100) yields 0 to 99, and values 0 to 49 pick Product Hunt. That gives 50 of
+            // 100 outcomes to each.
             int val = new Random().Next(0, 100);
-            return val <= 50 ? productHuntUri : trustPilotUri;
+            return val < 50 ? productHuntUri : trustPilotUri;
 
         }
 

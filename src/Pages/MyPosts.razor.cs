@@ -266,6 +266,8 @@ public class MyPosts : ComponentBase, IDisposable
                 // Tags are refreshed only when the post list request succeeds. On failure the
                 // previous tags stay.
                 _tags = await HttpClient.GetFromJsonAsync<List<TagDto>>("postmanagement/gettags");
+
+                PromptToRate();
             }
 
             #endregion

@@ -84,6 +84,26 @@ public abstract class AppTestContext : BunitContext, IDisposable
     }
 
     /// <summary>
+    /// Clicks the element; a render between finding and clicking it retires its handler, so then
+    /// it is found again.
+    /// </summary>
+    protected static void Click(Func<AngleSharp.Dom.IElement> find)
+    {
+        for (var attempt = 0; ; attempt++)
+        {
+            try
+            {
+                find().Click();
+                return;
+            }
+            catch (Bunit.Rendering.UnknownEventHandlerIdException) when (attempt < 50)
+            {
+                Thread.Sleep(20);
+            }
+        }
+    }
+
+    /// <summary>
     /// The API as another user calls it, signed in through the stand-in.
     /// </summary>
     protected async Task<HttpClient> ApiAs(long telegramId, string name)

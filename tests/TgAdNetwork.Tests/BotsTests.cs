@@ -26,12 +26,12 @@ public class BotsTests : AppTestContext
 
         var token = page.Find("input[placeholder='Bot token from @BotFather']");
         Type(token, "12345");
-        page.FindAll("button").Single(b => b.TextContent.Trim() == "Add").Click();
+        Click(() => page.FindAll("button").Single(b => b.TextContent.Trim() == "Add"));
         page.WaitForAssertion(() => Assert.Contains("This token can't be processed", page.Markup));
         Assert.Equal("12345", page.FindComponents<MudBlazor.MudTextField<string>>().First().Instance.Value);
 
         Type(page.Find("input[placeholder='Bot token from @BotFather']"), TelegramToken(777));
-        page.FindAll("button").Single(b => b.TextContent.Trim() == "Add").Click();
+        Click(() => page.FindAll("button").Single(b => b.TextContent.Trim() == "Add"));
         page.WaitForAssertion(() => Assert.Contains("@bot777_bot", page.FindComponent<MyBotCardView>().Markup));
 
         await AddBot(Http, 888);
@@ -61,15 +61,15 @@ public class BotsTests : AppTestContext
         var page = await OpenBotSettings(777);
         Assert.Equal(bot.BotNetApiAccessToken, AccessToken(page));
 
-        page.Find(".mud-input-adornment-end button").Click();
+        Click(() => page.Find(".mud-input-adornment-end button"));
         Assert.Equal(bot.BotNetApiAccessToken, JSInterop.VerifyInvoke("navigator.clipboard.writeText").Arguments[0]);
 
-        page.FindAll("a, button").Single(b => b.TextContent.Trim() == "Revoke the token").Click();
+        Click(() => page.FindAll("a, button").Single(b => b.TextContent.Trim() == "Revoke the token"));
         page.WaitForAssertion(() => page.Find(".mud-dialog").QuerySelectorAll("button").Single(b => b.TextContent.Trim() == "Cancel").Click());
         page.WaitForAssertion(() => Assert.Empty(page.FindAll(".mud-dialog")));
         Assert.DoesNotContain(Requests, r => r.Contains("RegenerateBotNetApiAccessToken"));
 
-        page.FindAll("a, button").Single(b => b.TextContent.Trim() == "Revoke the token").Click();
+        Click(() => page.FindAll("a, button").Single(b => b.TextContent.Trim() == "Revoke the token"));
         page.WaitForAssertion(() => page.Find(".mud-dialog").QuerySelectorAll("button").Single(b => b.TextContent.Trim() == "Ok").Click());
         page.WaitForAssertion(() => Assert.NotEqual(bot.BotNetApiAccessToken, AccessToken(page)));
         Assert.Equal(AccessToken(page), (await Http.GetFromJsonAsync<BotDto>("botmanagement/GetMyBotInfoV2?BotId=777"))!.BotNetApiAccessToken);
@@ -84,13 +84,13 @@ public class BotsTests : AppTestContext
 
         var interval = page.FindComponent<MudBlazor.MudNumericField<int>>().Find("input");
         interval.Change("25");
-        page.FindAll("button").First(b => b.TextContent.Trim() == "Save").Click();
+        Click(() => page.FindAll("button").First(b => b.TextContent.Trim() == "Save"));
         page.WaitForAssertion(() => Assert.Contains("Saved", page.Markup));
         Assert.Equal(25, (await Http.GetFromJsonAsync<BotDto>("botmanagement/GetMyBotInfoV2?BotId=777"))!.IntervalMinutesForUser);
 
         var newToken = page.FindComponents<MudBlazor.MudTextField<string>>().Single(f => f.Instance.Placeholder == "123456789:AAH...");
         newToken.Find("input").Change("777:" + new string('B', 35));
-        page.FindAll("button").Last(b => b.TextContent.Trim() == "Save").Click();
+        Click(() => page.FindAll("button").Last(b => b.TextContent.Trim() == "Save"));
         page.WaitForAssertion(() => Assert.Contains("/botmanagement/UpdateToken", Requests));
         page.WaitForAssertion(() => Assert.True(string.IsNullOrEmpty(newToken.Instance.Value)));
         Assert.DoesNotContain("Something went wrong", page.Markup);
@@ -128,7 +128,7 @@ public class BotsTests : AppTestContext
         Assert.Equal(post.Text, newest.PostText);
         Assert.Equal("ann", newest.ForUsername);
 
-        page.FindAll(".mud-pagination-item button").Single(b => b.TextContent.Trim() == "2").Click();
+        Click(() => page.FindAll(".mud-pagination-item button").Single(b => b.TextContent.Trim() == "2"));
         page.WaitForAssertion(() => Assert.Single(page.FindComponents<ShowFromBotCardView>()));
         Assert.Equal("English", page.FindComponent<ShowFromBotCardView>().Instance._show.Language);
     }
@@ -146,9 +146,9 @@ public class BotsTests : AppTestContext
         page.WaitForAssertion(() => Assert.Contains($"Banned Post #{post.Id}, @ann", page.Markup));
         Assert.Equal((int)SendPostResult.NoAds, await SendPost(bot.BotNetApiAccessToken, 2));
 
-        page.FindAll(".mud-chip").Single(c => c.TextContent.Contains("Exceptions")).Click();
+        Click(() => page.FindAll(".mud-chip").Single(c => c.TextContent.Contains("Exceptions")));
         page.WaitForAssertion(() => Assert.Contains("Learn *Go* in 30 days", page.Find(".mud-main-content").TextContent));
-        page.FindAll("button.mud-icon-button").Last().Click();
+        Click(() => page.FindAll("button.mud-icon-button").Last());
         page.WaitForAssertion(() => Assert.Contains($"Allowed again Post #{post.Id}, @ann", page.Markup));
         Assert.Equal((int)SendPostResult.Success, await SendPost(bot.BotNetApiAccessToken, 2));
     }
@@ -167,11 +167,11 @@ public class BotsTests : AppTestContext
 
         page.WaitForAssertion(() => Assert.Contains("3 over period", page.Find(".apex-chart").ParentElement!.ParentElement!.TextContent));
         Assert.Equal(7, page.FindAll(".apex-series rect").Count);
-        page.FindAll(".mud-chip").Single(c => c.TextContent.Contains("30 days")).Click();
+        Click(() => page.FindAll(".mud-chip").Single(c => c.TextContent.Contains("30 days")));
         page.WaitForAssertion(() => Assert.Equal(30, page.FindAll(".apex-series rect").Count));
         Assert.Contains("3 over period", page.Markup);
 
-        page.FindAll(".mud-chip").Single(c => c.TextContent.Contains("Lines")).Click();
+        Click(() => page.FindAll(".mud-chip").Single(c => c.TextContent.Contains("Lines")));
         page.WaitForAssertion(() => Assert.Single(page.FindAll(".apex-series polyline")));
     }
 
@@ -182,12 +182,12 @@ public class BotsTests : AppTestContext
         var bot = await AddBot(Http, 777);
         var page = await OpenBotSettings(777);
 
-        page.FindAll(".mud-tab").Single(t => t.TextContent.Trim() == "C#").Click();
+        Click(() => page.FindAll(".mud-tab").Single(t => t.TextContent.Trim() == "C#"));
         page.WaitForAssertion(() => Assert.Contains(bot.BotNetApiAccessToken, page.Find("pre").TextContent));
-        page.FindAll(".mud-chip").Single(c => c.TextContent.Contains("Copy")).Click();
+        Click(() => page.FindAll(".mud-chip").Single(c => c.TextContent.Contains("Copy")));
         Assert.Contains(bot.BotNetApiAccessToken, (string)JSInterop.VerifyInvoke("navigator.clipboard.writeText").Arguments[0]!);
 
-        page.FindAll(".mud-chip").Single(c => c.TextContent.Contains("Result")).Click();
+        Click(() => page.FindAll(".mud-chip").Single(c => c.TextContent.Contains("Result")));
         page.WaitForAssertion(() => Assert.Contains("NoAds", page.Find(".mud-dialog").TextContent));
     }
 }

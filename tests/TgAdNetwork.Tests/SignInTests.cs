@@ -75,11 +75,11 @@ public class SignInTests : AppTestContext
         app.WaitForAssertion(() => Assert.Contains("$3.00", balance.TextContent));
         Assert.Contains("2000", balance.TextContent);
 
-        app.Find(".mud-chip-close-button").Click();
+        Click(() => app.Find(".mud-chip-close-button"));
         app.WaitForAssertion(() => Assert.Equal(2, Requests.Count(r => r == "/wallet/getbalance")));
 
         app.WaitForAssertion(() => Assert.Contains("2000", app.Find(".mud-badge-root").TextContent));
-        app.Find(".mud-badge-root .mud-chip").Click();
+        Click(() => app.Find(".mud-badge-root .mud-chip"));
         app.WaitForAssertion(() => Assert.EndsWith("/wallet", Services.GetRequiredService<NavigationManager>().Uri));
     }
 
@@ -101,15 +101,15 @@ public class SignInTests : AppTestContext
         app.WaitForAssertion(() => app.FindAll(".mud-expand-panel-header").Single(h => h.TextContent.Contains("Ads per day")).Click());
         app.WaitForAssertion(() => Assert.Contains("#212121", app.Find(".apex-chart").GetAttribute("style")));
 
-        app.Find("button[title='Dark mode']").Click();
+        Click(() => app.Find("button[title='Dark mode']"));
         try
         {
-            Assert.True(app.FindComponent<MudBlazor.MudThemeProvider>().Instance.IsDarkMode);
+            app.WaitForAssertion(() => Assert.True(app.FindComponent<MudBlazor.MudThemeProvider>().Instance.IsDarkMode));
             app.WaitForAssertion(() => Assert.Contains("#f5f5f5", app.Find(".apex-chart").GetAttribute("style")));
         }
         finally
         {
-            app.Find("button[title='Dark mode']").Click();
+            Click(() => app.Find("button[title='Dark mode']"));
         }
         Assert.False(Shared.MainLayout.IsDarkModeStatic);
     }
