@@ -140,9 +140,29 @@ namespace TgAdNetwork.Pages
             builder.CloseComponent();
         }
 
+        /// <summary>
+        /// A blank link sends nothing; a link the server refuses stays in the field.
+        /// </summary>
         private async Task AddLink()
         {
+            if (string.IsNullOrWhiteSpace(_sourceLink))
+                return;
 
+            _processing = true;
+            try
+            {
+                var response = await HttpClient.PostAsJsonAsync("usermanagement/AddRedirectLink", new RedirectLinkDto { SourceLink = _sourceLink });
+                if (response.IsSuccessStatusCode)
+                    _sourceLink = string.Empty;
+            }
+            catch
+            {
+            }
+            finally
+            {
+                _processing = false;
+                await InvokeAsync(StateHasChanged);
+            }
         }
     }
 }
