@@ -20,8 +20,7 @@ namespace TgAdNetwork.Pages;
 public class MyPosts : ComponentBase, IDisposable
 {
     /// <summary>
-    /// Reference captured when the chip set renders; TagClicked uses it to clear the chip
-    /// selection.
+    /// Reference captured when the chip set renders.
     /// </summary>
     MudChipSet<int> _filter;
     /// <summary>

@@ -208,6 +208,20 @@ public class PostsTests : AppTestContext
         page.WaitForAssertion(() => Assert.Contains("Excluded languages: Russian, German", CardText(page)));
         var stored = await Http.GetFromJsonAsync<PostDto>($"postmanagement/getmypost?postId={post.Id}");
         Assert.Equal(new[] { "ru", "de" }, stored!.ExcludedLanguages);
+
+        OpenCardDialog(page, "Excluded languages");
+        page.WaitForAssertion(() => ClickButton(page, "Select all"));
+        page.WaitForAssertion(() => Assert.DoesNotContain("mud-chip-selected", page.Find(".mud-dialog").InnerHtml));
+        ClickButton(page, "Save");
+        page.WaitForAssertion(() => Assert.Contains("Excluded languages: —", CardText(page)));
+
+        OpenCardDialog(page, "Excluded languages");
+        page.WaitForAssertion(() => ClickButton(page, "Unselect all"));
+        page.WaitForAssertion(() => Assert.Equal(Languages.ClientLanguages.Count, page.FindAll(".mud-dialog .mud-chip-selected").Count));
+        ClickButton(page, "Save");
+        page.WaitForAssertion(() => Assert.Empty(page.FindAll(".mud-dialog")));
+        stored = await Http.GetFromJsonAsync<PostDto>($"postmanagement/getmypost?postId={post.Id}");
+        Assert.Equal(Languages.ClientLanguages.Keys, stored!.ExcludedLanguages);
     }
 
     [Fact]
