@@ -211,7 +211,8 @@ public class PostsTests : AppTestContext
 
         OpenCardDialog(page, "Excluded languages");
         page.WaitForAssertion(() => ClickButton(page, "Select all"));
-        page.WaitForAssertion(() => Assert.DoesNotContain("mud-chip-selected", page.Find(".mud-dialog").InnerHtml));
+        page.WaitForAssertion(() => Assert.Equal(Languages.ClientLanguages.Count, page.FindAll(".mud-dialog .mud-chip").Count));
+        Assert.Empty(page.FindAll(".mud-dialog .mud-chip-selected"));
         ClickButton(page, "Save");
         page.WaitForAssertion(() => Assert.Contains("Excluded languages: —", CardText(page)));
 
@@ -272,7 +273,7 @@ public class PostsTests : AppTestContext
 
         var page = Open($"/PostSettings/{post.Id}");
         page.WaitForAssertion(() => Assert.Equal(2, page.FindComponents<ShowCardView>().Count));
-        Assert.Single(page.FindComponents<MyPostCardView>());
+        page.WaitForAssertion(() => Assert.Single(page.FindComponents<MyPostCardView>()));
         Assert.Contains("@bot777_bot", page.Find(".mud-main-content").TextContent);
         Assert.Equal("English", page.FindComponents<ShowCardView>()[1].Instance._show.Language);
 

@@ -113,4 +113,20 @@ public class SignInTests : AppTestContext
         }
         Assert.False(Shared.MainLayout.IsDarkModeStatic);
     }
+
+    [Theory]
+    [InlineData("/account", ".mud-main-content button.mud-button-filled-error")]
+    [InlineData("/support", "button[title='Log out']")]
+    public async Task Log_out_button_returns_home_signed_out(string address, string button)
+    {
+        await SignIn(2002, "Bob");
+        var app = Open(address);
+
+        app.WaitForElement(button);
+        Click(() => app.Find(button));
+
+        app.WaitForAssertion(() => Assert.Equal("http://localhost/", Services.GetRequiredService<NavigationManager>().Uri));
+        Assert.False((await State()).User.Identity!.IsAuthenticated);
+        app.WaitForAssertion(() => Assert.Empty(app.FindAll("button[title='Log out']")));
+    }
 }
