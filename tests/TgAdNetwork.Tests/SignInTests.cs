@@ -129,4 +129,16 @@ public class SignInTests : AppTestContext
         Assert.False((await State()).User.Identity!.IsAuthenticated);
         app.WaitForAssertion(() => Assert.Empty(app.FindAll("button[title='Log out']")));
     }
+
+    [Fact]
+    public async Task A_reload_keeps_the_session_from_the_token_in_local_storage()
+    {
+        var response = await Api.CreateClient().PostAsJsonAsync("usermanagement/SignInWithTelegram", new TelegramUserDto { Id = 2002, FirstName = "Bob" });
+        JSInterop.Setup<string>("localStorage.getItem", "authToken").SetResult((await response.Content.ReadFromJsonAsync<TokenDto>())!.Token);
+
+        var app = Open("/account");
+
+        app.WaitForAssertion(() => Assert.Contains("Your turnover", app.Markup));
+        Assert.Equal("Bob", (await State()).User.Identity!.Name);
+    }
 }
