@@ -141,9 +141,9 @@ public class AddExceptedUsersDialog : ComponentBase
             submitting = true;
             await InvokeAsync(StateHasChanged);
 
-            // Files over 50 MB (52,428,800 bytes) make OpenReadStream throw, which the empty catch
-            // swallows, leaving the previous IDs and count unchanged.
-            var stream = file.OpenReadStream(maxAllowedSize: 1024 * 1024 * 50);
+            // Files over 50 MB (52,428,800 bytes) make OpenReadStream throw; the catch reports it,
+            // leaving the previous IDs and count unchanged.
+            using var stream = file.OpenReadStream(maxAllowedSize: 1024 * 1024 * 50);
             using var ms = new MemoryStream();
             await stream.CopyToAsync(ms);
             // The whole file is decoded as UTF-8 text, so only plain-text formats yield IDs;
@@ -153,7 +153,7 @@ public class AddExceptedUsersDialog : ComponentBase
         }
         catch
         {
-
+            Snackbar.Add(localizer["SomethingWentWrong"], Severity.Error);
         }
         finally
         {
@@ -218,7 +218,8 @@ public class AddExceptedUsersDialog : ComponentBase
 
             var result = await response.Content.ReadAsStringAsync();
             // The response body must be a plain integer; it becomes the post's new excluded-user
-            // count. A non-numeric body throws into the catch, and the dialog stays open.
+            // count. A non-numeric body throws into the catch, which reports it, and the dialog
+            // stays open.
             myPost.ExceptedUsersCount = int.Parse(result);
             // The dialog closes only after a successful status and a parsed count; a failed
             // response returns early and leaves it open for retry.
@@ -226,6 +227,7 @@ public class AddExceptedUsersDialog : ComponentBase
         }
         catch
         {
+            Snackbar.Add(localizer["SomethingWentWrong"], Severity.Error);
         }
         finally
         {
@@ -241,4 +243,7 @@ public class AddExceptedUsersDialog : ComponentBase
 
     [Inject]
     HttpClient HttpClient { get; set; } = null!;
+
+    [Inject]
+    ISnackbar Snackbar { get; set; } = null!;
 }

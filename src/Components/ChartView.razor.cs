@@ -18,6 +18,7 @@ public class ChartView : ComponentBase, IDisposable
 {
     [Inject] HttpClient? HttpClient { get; set; }
     [Inject] IStringLocalizer<WasmResource>? localizer { get; set; }
+    [Inject] ISnackbar? Snackbar { get; set; }
 
     private const string BarsIcon = "<g><rect fill=\"none\" height=\"24\" width=\"24\"/></g><g><g><rect height=\"11\" width=\"4\" x=\"4\" y=\"9\"/><rect height=\"7\" width=\"4\" x=\"16\" y=\"13\"/><rect height=\"16\" width=\"4\" x=\"10\" y=\"4\"/></g></g>";
     private const string LinesIcon = "<path d=\"M0 0h24v24H0z\" fill=\"none\"/><path d=\"M3.5 18.49l6-6.01 4 4L22 6.92l-1.41-1.41-7.09 7.97-4-4L2 16.99z\"/>";
@@ -239,7 +240,10 @@ public class ChartView : ComponentBase, IDisposable
                 await _chart.RenderAsync();
             }
         }
-        catch(Exception ex) {}
+        catch(Exception ex)
+        {
+            Snackbar.Add(localizer["SomethingWentWrong"], Severity.Error);
+        }
         finally
         {
             _loading = false;

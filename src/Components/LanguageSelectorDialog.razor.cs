@@ -20,6 +20,9 @@ public partial class LanguageSelectorDialog
     [Inject]
     HttpClient HttpClient { get; set; }
 
+    [Inject]
+    ISnackbar Snackbar { get; set; }
+
     string EmojiStyle { get; set; } = "";
 
     /// <summary>
@@ -131,7 +134,10 @@ public partial class LanguageSelectorDialog
             myPost.ExcludedLanguages = languagesExcluded;
             MudDialog.Close(DialogResult.Ok(true));
         }
-        catch { }
+        catch
+        {
+            Snackbar.Add(localizer["SomethingWentWrong"], Severity.Error);
+        }
         finally
         {
             submitting = false; await InvokeAsync(StateHasChanged);

@@ -118,14 +118,14 @@ function sendPostToChat($chatId) {
 
 
             // The browser can refuse clipboard access; the exception then skips the success
-            // snackbar.
+            // snackbar and an error is shown instead.
             await Js.InvokeVoidAsync("navigator.clipboard.writeText", content);
             Snackbar.Add(localizer["CopiedToClipboard"], Severity.Success);
 
         }
         catch (Exception ex)
         {
-
+            Snackbar.Add(localizer["SomethingWentWrong"], Severity.Error);
         }
     }
 

@@ -69,7 +69,7 @@ namespace TgAdNetwork.Components
                 body.CloseComponent();
 
                 body.OpenComponent<MudStack>(20);
-                body.AddAttribute(21, "Class", "margin-top:15px;");
+                body.AddAttribute(21, "Style", "margin-top:15px;");
                 body.AddAttribute(22, "AlignItems", (AlignItems?)AlignItems.Center);
                 body.AddAttribute(23, "Justify", (Justify?)Justify.Center);
                 body.AddAttribute(24, "Row", true);
@@ -117,8 +117,8 @@ namespace TgAdNetwork.Components
         }
 
         /// <summary>
-        /// Any exception, including a failed request or unreadable JSON, is swallowed. In that case
-        /// the dialog stays open with no message.
+        /// Any exception, including a failed request or unreadable JSON, is reported as an error,
+        /// and the dialog stays open.
         /// </summary>
         private async Task Submit()
         {
@@ -158,7 +158,10 @@ namespace TgAdNetwork.Components
                 }
 
             }
-            catch { }
+            catch
+            {
+                Snackbar.Add(localizer["SomethingWentWrong"], Severity.Error);
+            }
         }
 
         private void Cancel() => MudDialog.Cancel();

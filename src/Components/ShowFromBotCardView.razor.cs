@@ -188,7 +188,7 @@ namespace TgAdNetwork.Components
         /// The request body holds the show id and the bot id, and the endpoint is chosen by the
         /// current flag. A non-success status ends the method without a snackbar or reload. Any
         /// exception is caught, including a null _bot, a failed request, unreadable JSON or a null
-        /// body, and it ends the method the same way.
+        /// body, and is reported as an error.
         /// </summary>
         private async Task BanUnbanPostContent(ShowDto show)
         {
@@ -238,7 +238,10 @@ namespace TgAdNetwork.Components
                 Snackbar.Add(snackMessage, Severity.Success);
 
             }
-            catch { }
+            catch
+            {
+                Snackbar.Add(localizer["SomethingWentWrong"], Severity.Error);
+            }
         }
 
     }

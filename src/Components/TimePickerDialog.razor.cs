@@ -206,10 +206,15 @@ namespace TgAdNetwork.Components
 
                     MudDialog.Close(DialogResult.Ok(result));
                 }
+                else
+                {
+                    Snackbar.Add(localizer["SomethingWentWrong"], Severity.Error);
+                }
             }
             catch (Exception ex)
             {
                 ex.ToString();
+                Snackbar.Add(localizer["SomethingWentWrong"], Severity.Error);
             }
             finally
             {

@@ -27,11 +27,17 @@ public sealed class StandInApi : WebApplicationFactory<Program>
 
 public sealed class RequestLog(List<string> requests) : DelegatingHandler
 {
+    /// <summary>
+    /// When it gives a response, that response answers the request in the API's place, as a
+    /// failing server would.
+    /// </summary>
+    public Func<HttpRequestMessage, HttpResponseMessage> Answer { get; set; }
+
     protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
     {
         lock (requests)
             requests.Add(request.RequestUri!.PathAndQuery);
-        return base.SendAsync(request, cancellationToken);
+        return Answer?.Invoke(request) is { } answer ? Task.FromResult(answer) : base.SendAsync(request, cancellationToken);
     }
 }
 
@@ -48,14 +54,20 @@ public abstract class AppTestContext : BunitContext, IDisposable
     /// </summary>
     protected List<string> Requests { get; } = new();
 
+    /// <summary>
+    /// The handler that logs the client's API calls; its Answer stands in for a failing server.
+    /// </summary>
+    protected RequestLog Log { get; }
+
     protected AppTestContext()
     {
+        Log = new RequestLog(Requests) { InnerHandler = Api.Server.CreateHandler() };
         DefaultWaitTimeout = TimeSpan.FromSeconds(10);
         JSInterop.Mode = JSRuntimeMode.Loose;
         // bUnit's placeholders give way to the app's own authorization.
         Services.RemoveAll<IAuthorizationService>();
         Services.RemoveAll<IAuthorizationPolicyProvider>();
-        Services.AddTgAdNetwork(new Uri("http://localhost/"), new RequestLog(Requests) { InnerHandler = Api.Server.CreateHandler() });
+        Services.AddTgAdNetwork(new Uri("http://localhost/"), Log);
         Services.AddSingleton<IConfiguration>(new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string>
         {
             ["TelegramWidgetAddress"] = "http://localhost/telegram-widget.js",

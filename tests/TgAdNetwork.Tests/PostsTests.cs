@@ -1,3 +1,4 @@
+using System.Net;
 using System.Net.Http.Json;
 using AdNetworkApi;
 using Bunit;
@@ -65,6 +66,7 @@ public class PostsTests : AppTestContext
         TypePostText(page, "Learn *Go* in 30 days");
         page.FindAll("input").Single(i => i.GetAttribute("placeholder") == "Button text").Change("Start");
         page.FindAll("input").Single(i => i.GetAttribute("placeholder") == "Button link").Change("http://www.example.com/go");
+
         ClickButton(page, "Add");
 
         page.WaitForAssertion(() => Assert.Single(page.FindComponents<MyPostCardView>()));
@@ -179,6 +181,20 @@ public class PostsTests : AppTestContext
         ClickButton(page, "Save");
         page.WaitForAssertion(() => Assert.Contains("The interval is too short", page.Markup));
         Assert.DoesNotContain(Requests, r => r.Contains("setschedule"));
+
+        // A server that refuses the schedule, and a cleared field, are each told and keep the
+        // dialog open.
+        Log.Answer = request => request.RequestUri!.AbsolutePath.EndsWith("setschedule") ? new HttpResponseMessage(HttpStatusCode.InternalServerError) : null;
+        await page.InvokeAsync(() => till.Instance.TimeChanged.InvokeAsync(new TimeSpan(22, 0, 0)));
+        ClickButton(page, "Save");
+        page.WaitForAssertion(() => Assert.Contains("Something went wrong", page.Markup));
+        Log.Answer = null;
+        Services.GetRequiredService<ISnackbar>().Clear();
+        page.WaitForAssertion(() => Assert.DoesNotContain("Something went wrong", page.Markup));
+        await page.InvokeAsync(() => till.Instance.TimeChanged.InvokeAsync(null));
+        ClickButton(page, "Save");
+        page.WaitForAssertion(() => Assert.Contains("Something went wrong", page.Markup));
+        Assert.Single(page.FindAll(".mud-dialog"));
 
         await page.InvokeAsync(() => till.Instance.TimeChanged.InvokeAsync(new TimeSpan(22, 0, 0)));
         ClickButton(page, "Save");
