@@ -90,6 +90,13 @@ public class AdminTests : AppTestContext
         page.WaitForAssertion(() => Assert.Contains("2,500 Added by an administrator", Content(page)));
         var bob = await ApiAs(2002, "Bob");
         Assert.Equal(2500, (await bob.GetFromJsonAsync<BalanceDto>("wallet/getbalance"))!.Balance);
+
+        // An unknown id searched after Bob leaves no one to add funds to.
+        page.Find("input").Change("9999");
+        Click(() => page.FindAll("button").Single(b => b.TextContent.Trim() == "Search"));
+        page.WaitForAssertion(() => Assert.Equal(2, Requests.Count(r => r.EndsWith("telegramId=9999"))));
+        page.WaitForAssertion(() => Assert.DoesNotContain("Bob", Content(page)));
+        Assert.DoesNotContain("Add funds", Content(page));
     }
 
     [Fact]

@@ -20,6 +20,7 @@ namespace TgAdNetwork.Pages.Administrator
         [Inject] private IDialogService DialogService { get; set; } = default!;
         [Inject] private IStringLocalizer<WasmResource> localizer { get; set; } = default!;
         [Inject] private HttpClient HttpClient { get; set; } = default!;
+        [Inject] private ISnackbar Snackbar { get; set; } = default!;
         private List<BotDto> _bots = default!;
         private BotDto selectedItem1 = null;
 
@@ -157,14 +158,17 @@ namespace TgAdNetwork.Pages.Administrator
                 var response = await HttpClient.GetAsync("admin/GetListOfBots");
                 if (response.IsSuccessStatusCode)
                 {
-                    // A JSON null body makes bots null and the OrderBy call throws; the empty
-                    // catch swallows it and _bots keeps its previous value.
+                    // A JSON null body makes bots null and the OrderBy call throws; the catch
+                    // reports it and _bots keeps its previous value.
                     List<BotDto> bots = await response.Content.ReadFromJsonAsync<List<BotDto>>();
                     _bots = bots.OrderBy(b => b.Category).ToList();
                     return;
                 }
             }
-            catch { }
+            catch
+            {
+                Snackbar.Add(localizer["SomethingWentWrong"], Severity.Error);
+            }
             finally
             {
                 // InvokeAsync runs the re-render on the renderer's context because this runs after

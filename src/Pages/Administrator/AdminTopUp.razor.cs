@@ -23,9 +23,10 @@ public partial class AdminTopUp
     {
         try
         {
-            // The ID goes into the query string unencoded, which works because it is a long. A
-            // failed lookup keeps the last member shown, so the panel can still show someone other
-            // than the typed ID.
+            // The ID goes into the query string unencoded, which works because it is a long. The
+            // last member is cleared first, so after a failed lookup the panel shows no one rather
+            // than someone other than the typed ID.
+            _user = null;
             var response = await HttpClient.GetAsync($"admin/SearchUserByTelegramId?telegramId={_userTelegramId}");
             if (response.IsSuccessStatusCode)
             {
@@ -35,6 +36,7 @@ public partial class AdminTopUp
         }
         catch (Exception ex)
         {
+            Snackbar.Add("Something went wrong", Severity.Error);
         }
         finally
         {
@@ -67,6 +69,7 @@ public partial class AdminTopUp
         }
         catch (Exception ex)
         {
+            Snackbar.Add("Something went wrong", Severity.Error);
         }
         finally
         {

@@ -3,6 +3,7 @@ using Contracts;
 using DataTransferObjects;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
+using MudBlazor;
 
 namespace TgAdNetwork.Pages.Administrator;
 
@@ -11,6 +12,7 @@ namespace TgAdNetwork.Pages.Administrator;
 public partial class PayoutRequests
 {
     [Inject] private HttpClient HttpClient { get; set; }
+    [Inject] private ISnackbar Snackbar { get; set; }
     private List<PayoutRequestDto> _payoutRequests { get; set; }
 
     /// <summary>
@@ -49,6 +51,7 @@ public partial class PayoutRequests
         }
         catch 
         {
+            Snackbar.Add("Something went wrong", Severity.Error);
         }
     }
 
@@ -69,7 +72,7 @@ public partial class PayoutRequests
         }
         catch (Exception e)
         {
-             
+            Snackbar.Add("Something went wrong", Severity.Error);
         }
         finally
         {

@@ -2,6 +2,7 @@ using System.Net.Http.Json;
 using DataTransferObjects;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
+using MudBlazor;
 
 namespace TgAdNetwork.Pages.Administrator;
 
@@ -10,6 +11,7 @@ namespace TgAdNetwork.Pages.Administrator;
 public partial class UsersWithBalances
 {
     [Inject] private HttpClient HttpClient { get; set; }
+    [Inject] private ISnackbar Snackbar { get; set; }
     private List<UserDto> _users { get; set; }
 
     /// <summary>
@@ -38,12 +40,12 @@ public partial class UsersWithBalances
             }
 
             var users = await response.Content.ReadFromJsonAsync<List<UserDto>>();
-            // Errors are swallowed, so the page stays blank on any failure.
+            // On any failure the page stays blank; an exception is reported as an error.
             _users = users;
         }
         catch (Exception e)
         {
-             
+            Snackbar.Add("Something went wrong", Severity.Error);
         }
         finally
         {
