@@ -198,7 +198,7 @@ public class MyPostCardView : ComponentBase
     /// <summary>
     /// The form's link field takes the address without its https:// prefix.
     /// </summary>
-    private void CopyToForm() => MyPosts.FillFields?.Invoke(_myPost.Text, _myPost.ButtonText, _myPost.Link?.Replace("https://", ""));
+    private void CopyToForm() => MyPosts.FillFields?.Invoke(_myPost.Text, _myPost.ButtonText, _myPost.Link is { } link ? System.Text.RegularExpressions.Regex.Replace(link, "^https://", "") : null);
 
     private void ChartExpanded(bool expanded)
     {

@@ -25,6 +25,7 @@ public class AccountPage : ComponentBase
     [Inject] private SignInWithTelegram SignInWithTelegramService { get; set; }
     [Inject] private HttpClient HttpClient { get; set; }
     [Inject] private IStringLocalizer<WasmResource> localizer { get; set; }
+    [Inject] private ISnackbar Snackbar { get; set; }
     private bool _loading = true;
     private double _rate;
     private UserDto _user;
@@ -320,7 +321,7 @@ public class AccountPage : ComponentBase
 
     /// <summary>
     /// async void: exceptions thrown after an await here are not observed by the renderer, which is
-    /// why both fetches swallow their own failures.
+    /// why both fetches catch and report their own failures.
     /// </summary>
     protected override async void OnAfterRender(bool firstRender)
     {
@@ -328,8 +329,8 @@ public class AccountPage : ComponentBase
         if (firstRender)
         {
             // The rate is fetched before the user so that the first render showing the user
-            // already has the conversion factor; if the rate call fails, _rate stays 0 and every
-            // dollar amount renders as 0.
+            // already has the conversion factor; if the rate call fails, an error is shown and
+            // _rate stays 0, so every dollar amount renders as 0.
             await GetRate();
             await GetMe();
         }
@@ -346,15 +347,17 @@ public class AccountPage : ComponentBase
             if (response.IsSuccessStatusCode)
             {
                 var user = await response.Content.ReadFromJsonAsync<UserDto>();
-                // When the request fails or throws, _user stays null, so after loading only the
-                // rate line and cards are absent and the page shows nothing but the progress area
-                // removed.
+                // When the request fails or throws, an error is shown and _user stays null, so
+                // after loading only the rate line and cards are absent and the page shows nothing
+                // but the progress area removed.
                 _user = user;
                 return;
             }
+            Snackbar.Add(localizer["SomethingWentWrong"], Severity.Error);
         }
         catch
         {
+            Snackbar.Add(localizer["SomethingWentWrong"], Severity.Error);
         }
         finally
         {
@@ -376,9 +379,11 @@ public class AccountPage : ComponentBase
                 _rate = rate;
                 return;
             }
+            Snackbar.Add(localizer["SomethingWentWrong"], Severity.Error);
         }
         catch
         {
+            Snackbar.Add(localizer["SomethingWentWrong"], Severity.Error);
         }
         finally
         {

@@ -69,7 +69,8 @@ public class BotSettings : ComponentBase, IDisposable
     private string _copyIcon = copyNotSetupIcon;
     
     /// <summary>
-    /// Starts as true, so the refresh button is disabled until the first report load has finished.
+    /// Starts as true, so the refresh button is disabled until the first bot load has finished,
+    /// with its report when the bot was found.
     /// </summary>
     private bool _loadingPage = true;
     /// <summary>
@@ -760,6 +761,7 @@ public class BotSettings : ComponentBase, IDisposable
         catch (Exception ex)
         {
             ex.ToString();
+            Snackbar.Add(localizer["SomethingWentWrong"], MudBlazor.Severity.Error);
         }
         finally
         {
@@ -816,7 +818,7 @@ public class BotSettings : ComponentBase, IDisposable
         }
         catch
         {
-
+            Snackbar.Add(localizer["SomethingWentWrong"], MudBlazor.Severity.Error);
         }
     }
 
@@ -861,6 +863,7 @@ public class BotSettings : ComponentBase, IDisposable
         }
         catch
         {
+            Snackbar.Add(localizer["SomethingWentWrong"], MudBlazor.Severity.Error);
         }
     }
 
@@ -995,12 +998,14 @@ public class BotSettings : ComponentBase, IDisposable
         }
         catch (Exception ex)
         {
+            Snackbar.Add(localizer["SomethingWentWrong"], MudBlazor.Severity.Error);
         }
         finally
         {
-            // Reset in finally so the skeleton disappears on every path: success, 404, other
-            // failure or exception.
+            // Reset in finally so the skeleton disappears, and the refresh button is enabled, on
+            // every path: success, 404, other failure or exception.
             _loading = false;
+            _loadingPage = false;
 
             await InvokeAsync(StateHasChanged);
         }
@@ -1010,8 +1015,16 @@ public class BotSettings : ComponentBase, IDisposable
     private async Task CopyApiToken()
     {
         // Uses the browser clipboard API through JS interop. The icon swap and the snackbar run
-        // only after the write call has returned.
-        await Js.InvokeVoidAsync("navigator.clipboard.writeText", _myBot.BotNetApiAccessToken);
+        // only after the write call has returned; a refused write is reported as an error.
+        try
+        {
+            await Js.InvokeVoidAsync("navigator.clipboard.writeText", _myBot.BotNetApiAccessToken);
+        }
+        catch (JSException)
+        {
+            Snackbar.Add(localizer["SomethingWentWrong"], MudBlazor.Severity.Error);
+            return;
+        }
 
         // Shows okIcon for 1500 ms as confirmation, then restores copyNotSetupIcon.
         _copyIcon = okIcon;

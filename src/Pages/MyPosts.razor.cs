@@ -69,17 +69,18 @@ public class MyPosts : ComponentBase, IDisposable
 
     /// <summary>
     /// Runs only once, on the first render. Posts are loaded there and the FillFields handler is
-    /// attached there, so the event cannot reach the page before it has rendered.
+    /// attached there, so the event cannot reach the page before it has rendered. The handler is
+    /// attached before the load is awaited, so a page disposed meanwhile has already removed it.
     /// </summary>
     protected override async void OnAfterRender(bool firstRender)
         {
             base.OnAfterRender(firstRender);
             if (firstRender)
             {
+            FillFields += FillFieldsFired;
+
             // Passing null keeps the current page index, or 0 when nothing has been loaded yet.
             await LoadPosts(null);
-
-            FillFields += FillFieldsFired;
 
             }
         }
@@ -192,6 +193,7 @@ public class MyPosts : ComponentBase, IDisposable
             _processing = true;
 
             var responsePost = await HttpClient.PostAsJsonAsync("postmanagement/AddPost", dto);
+            responsePost.EnsureSuccessStatusCode();
             var p = await responsePost.Content.ReadFromJsonAsync<PostDto>();
 
             // Goes back to the first page so the new post can be seen.
@@ -271,7 +273,10 @@ public class MyPosts : ComponentBase, IDisposable
 
             #endregion
         }
-        catch { }
+        catch
+        {
+            Snackbar.Add(localizer["SomethingWentWrong"], Severity.Error);
+        }
         finally
         {
             _loadingPage = false;
@@ -362,9 +367,9 @@ public class MyPosts : ComponentBase, IDisposable
     {
         if (!string.IsNullOrWhiteSpace(_buttonUrl))
         {
-            _buttonUrl = _buttonUrl.Replace("https://", "");
-            _buttonUrl = _buttonUrl.Replace("www.", "");
-            _buttonUrl = _buttonUrl.Replace("http://", "");
+            _buttonUrl = System.Text.RegularExpressions.Regex.Replace(_buttonUrl, "^https://", "");
+            _buttonUrl = System.Text.RegularExpressions.Regex.Replace(_buttonUrl, "^(http://)?www\\.", "");
+            _buttonUrl = System.Text.RegularExpressions.Regex.Replace(_buttonUrl, "^http://", "");
         }
 
         // Trims the text and removes the blank braille character, so text made only of that

@@ -169,9 +169,10 @@ namespace TgAdNetwork.Pages
             }
             finally
             {
-                // Cleared in finally so the skeleton is replaced even when the post request fails
-                // or throws.
+                // Cleared in finally so the skeleton is replaced, and the refresh button enabled,
+                // even when the post request fails or throws.
                 _loading = false;
+                _loadingPage = false;
                 await InvokeAsync(StateHasChanged);
             }
         }

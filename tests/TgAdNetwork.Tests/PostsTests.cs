@@ -67,10 +67,16 @@ public class PostsTests : AppTestContext
         page.FindAll("input").Single(i => i.GetAttribute("placeholder") == "Button text").Change("Start");
         page.FindAll("input").Single(i => i.GetAttribute("placeholder") == "Button link").Change("http://www.example.com/go");
 
+        // A refused add is told, and the form keeps the post for another try.
+        Log.Answer = request => request.RequestUri!.AbsolutePath.EndsWith("/AddPost") ? new HttpResponseMessage(HttpStatusCode.BadRequest) { Content = JsonContent.Create(new { title = "Bad Request" }) } : null;
         ClickButton(page, "Add");
+        page.WaitForAssertion(() => Assert.Contains("Something went wrong", page.Markup));
+        Assert.Empty(page.FindComponents<MyPostCardView>());
+        Log.Answer = null;
+        page.WaitForAssertion(() => ClickButton(page, "Add"));
 
         page.WaitForAssertion(() => Assert.Single(page.FindComponents<MyPostCardView>()));
-        Assert.Equal(new[] { "/postmanagement/TestPost", "/postmanagement/AddPost" }, Requests.Where(r => r.Contains("Post") && !r.Contains("getmyposts")).ToArray());
+        Assert.Equal(new[] { "/postmanagement/TestPost", "/postmanagement/AddPost", "/postmanagement/TestPost", "/postmanagement/AddPost" }, Requests.Where(r => r.Contains("Post") && !r.Contains("getmyposts")).ToArray());
         Assert.Contains("The test post has been sent to your Telegram", page.Markup);
         var post = page.FindComponent<MyPostCardView>().Instance._myPost;
         Assert.Equal("https://example.com/go", post.Link);
